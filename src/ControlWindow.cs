@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ControlWindow : MonoBehaviour
+{
+    public ControlWindowUi controlWindowUi;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class HeaderEntity : MonoBehaviour
+{
+    public HeaderUi headerUi;
+}

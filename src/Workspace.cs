@@ -1,0 +1,7 @@
+/// <summary>
+/// A workspace as the server lists it.
+/// </summary>
+public class Workspace
+{
+    public string Id;
+}

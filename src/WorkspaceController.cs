@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class WorkspaceController : MonoBehaviour
+{
+    public GameObject currentWorkspace;
+}
