@@ -26,7 +26,7 @@ namespace UnityEngine
             if (component is MonoBehaviour behaviour) unawoken.Add(behaviour);
         }
 
-        internal static IEnumerable<BoxCollider> Colliders() =>
+        internal static List<BoxCollider> Colliders() =>
             components.OfType<BoxCollider>().Where(c => c.enabled && c.gameObject.activeInHierarchy).ToList();
 
         // Unloads the scene and the input: the next one starts at time 0.
@@ -67,7 +67,7 @@ namespace UnityEngine
                 Step(c.routine);
             }
             Live().ForEach(b => Send(b, "FixedUpdate"));
-            List<BoxCollider> boxes = Colliders().ToList();
+            List<BoxCollider> boxes = Colliders();
             var now = new HashSet<(BoxCollider, BoxCollider)>();
             for (int i = 0; i < boxes.Count; i++)
                 for (int j = i + 1; j < boxes.Count; j++)
