@@ -141,7 +141,7 @@ public class MouseWindowRules : MonoBehaviour
         {
             Vector3 nextPosition = Vector3.Lerp(activeWindow.rb.position, activeWindow.targetPosition, 1f - Mathf.Exp(-cameraController.scrollDecay * Time.fixedDeltaTime));
             activeWindow.rb.MovePosition(cameraController.GetFloorClamp(activeWindow.rb.position, nextPosition));
-            activeWindow.transform.position = cameraController.GetFloorClamp(transform.position, nextPosition);
+            activeWindow.transform.position = cameraController.GetFloorClamp(activeWindow.transform.position, nextPosition);
         }
     }
 
@@ -158,7 +158,7 @@ public class MouseWindowRules : MonoBehaviour
             newActiveWindow = hit?.collider.transform.parent.gameObject.GetComponent<WindowEntity>();
             if (newActiveWindow == null)
             {
-                newActiveWindow = hit?.collider.transform.parent.parent.GetComponent<WebviewController>().windowEntity;
+                newActiveWindow = hit?.collider.transform.parent.parent.GetComponent<WebviewController>()?.windowEntity;
             }
             if (newActiveWindow == null)
             {

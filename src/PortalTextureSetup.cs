@@ -28,4 +28,13 @@ public class PortalTextureSetup : MonoBehaviour
         rendererPlane.materials[0].mainTexture = portalCamera.targetTexture;
     }
 
+    void OnDestroy()
+    {
+        // Releases the texture made in Start, so its GPU memory is not held after the portal is gone.
+        if (portalCamera != null)
+        {
+            portalCamera.targetTexture.Release();
+        }
+    }
+
 }

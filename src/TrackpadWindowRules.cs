@@ -118,6 +118,8 @@ public class TrackpadWindowRules : MonoBehaviour
 
                         if (activeWindow != null)
                         {
+                            // Cleared before the save is awaited, so later frames do not run the reset again.
+                            escPressed = false;
                             cameraController.ResetCamera();
                             await ResetTrackpadWindow();
                         }
@@ -139,7 +141,7 @@ public class TrackpadWindowRules : MonoBehaviour
         {
             Vector3 nextPosition = Vector3.Lerp(activeWindow.rb.position, activeWindow.targetPosition, 1f - Mathf.Exp(-cameraController.scrollDecay * Time.fixedDeltaTime));
             activeWindow.rb.MovePosition(cameraController.GetFloorClamp(activeWindow.rb.position, nextPosition));
-            activeWindow.transform.position = cameraController.GetFloorClamp(transform.position, nextPosition);
+            activeWindow.transform.position = cameraController.GetFloorClamp(activeWindow.transform.position, nextPosition);
         }
     }
 
@@ -152,7 +154,7 @@ public class TrackpadWindowRules : MonoBehaviour
             newActiveWindow = hit?.collider.transform.parent.gameObject.GetComponent<WindowEntity>();
             if (newActiveWindow == null)
             {
-                newActiveWindow = hit?.collider.transform.parent.parent.GetComponent<WebviewController>().windowEntity;
+                newActiveWindow = hit?.collider.transform.parent.parent.GetComponent<WebviewController>()?.windowEntity;
             }
             if (newActiveWindow == null)
             {

@@ -9,7 +9,7 @@ public class WebviewController : MonoBehaviour
     public int[] contentResolution;
     public WindowEntity windowEntity;
     public WebViewPrefab webViewPrefab;
-    bool isWebviewActive = false;
+    bool isWebviewActive = true;
 void Awake()
 {
     webViewPrefab = GetComponent<WebViewPrefab>();

@@ -21,7 +21,7 @@ namespace Vuplex.WebView
 
     public class WebViewPrefab : MonoBehaviour
     {
-        public bool ClickingEnabled, HoveringEnabled, ScrollingEnabled;
+        public bool ClickingEnabled = true, HoveringEnabled = true, ScrollingEnabled = true;
         public IWebView WebView { get; } = new Page();
         public Task WaitUntilInitialized() => Task.CompletedTask;
         void Update() => ((Page)WebView).Report();

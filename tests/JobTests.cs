@@ -7,6 +7,8 @@ public class JobTests : SceneTest
     [Fact]
     public void ClickSelectsAWindowAndAClickOnEmptySpaceDeselectsAndSavesIt()
     {
+        W2.webviewController.SetWebviewActive(false);
+        Assert.False(W2.webviewController.webViewPrefab.ClickingEnabled);
         Do(Header(W1), "click");
         Assert.Same(W1, scene.gameManager.activeWindow);
         Assert.Equal(W1.headerEntity.headerUi.selectedColor, W1.headerEntity.GetComponent<MeshRenderer>().material.color);

@@ -20,6 +20,16 @@ public class RuleTests : SceneTest
     }
 
     [Fact]
+    public void AWindowIsFoundOnTheHitColliderItselfLast()
+    {
+        scene.homeWorkspace.transform.parent = new GameObject("Desktop").transform;
+        W1.gameObject.layer = LayerMask.NameToLayer("Header");
+        Do("mode trackpad", MoveTo(W1.transform.position), "click");
+        Assert.Same(W1, scene.gameManager.mouseWindowRules.activeWindow);
+        Assert.Same(W1, scene.gameManager.GetComponent<TrackpadWindowRules>().activeWindow);
+    }
+
+    [Fact]
     public void OnlyASelectionIsSavedWhenAnotherWindowOrEmptySpaceIsClicked()
     {
         Do("move 960 1000", "click");
