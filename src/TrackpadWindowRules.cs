@@ -314,7 +314,7 @@ public class TrackpadWindowRules : MonoBehaviour
                             zPosition = cameraController.transform.position.z + 10;
                         }
                         activeWindow.transform.position = new Vector3(activeWindow.transform.position.x, activeWindow.transform.position.y, zPosition);
-                        hit.transform.position = new Vector3(hit.transform.position.x, hit.transform.position.y, hit.transform.position.y + 2);
+                        hit.transform.position = new Vector3(hit.transform.position.x, hit.transform.position.y, hit.transform.position.z + 2);
                         isOverlapped = true;
                     }
 
