@@ -29,7 +29,6 @@ public class MouseWindowRules : MonoBehaviour
     {
         gameManager = GetComponent<GameManager>();
         cameraController = GameObject.FindWithTag("Player").GetComponent<CameraController>();
-        gameManager = GetComponent<GameManager>();
 
         borderMask = LayerMask.GetMask("Header");
         webviewBorderMask = LayerMask.GetMask("Webview");
