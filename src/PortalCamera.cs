@@ -13,7 +13,7 @@ public class PortalCamera : MonoBehaviour
     [SerializeField] PortalEntity portalEntity;
     void Start()
     {
-        playerCamera = GameObject.FindGameObjectWithTag("Player").transform.GetChild(0).transform;
+        playerCamera = GameObject.FindGameObjectWithTag("Player").transform.GetChild(0);
     }
 
     Vector3 test = new Vector3(0, 1500, 0);

@@ -13,7 +13,7 @@ public class PortalTextureSetup : MonoBehaviour
     {
         portalEntity = GetComponent<PortalEntity>();
         portalCamera = portalEntity.portalCamera;
-        rendererPlane = portalEntity.portalRenderer.GetComponent<MeshRenderer>();
+        rendererPlane = portalEntity.portalRenderer;
     }
 
     void Start()
