@@ -100,7 +100,7 @@ public class TrackpadWindowRules : MonoBehaviour
                     cameraController.scrollVelocity = Vector2.zero;
                     // The zoom delta is turned into scroll velocity, scaled by 1000, so the camera
                     // zoom state tracks the gesture.
-                    cameraController.scrollVelocity += ((gameManager.trackpadUtilities.zoom * Vector2.up)) * 1000;
+                    cameraController.scrollVelocity += gameManager.trackpadUtilities.zoom * Vector2.up * 1000;
 
                     activeWindow.targetPosition += gameManager.trackpadUtilities.GetTargetPosition(false, cameraController.lastZoom, activeWindow.gameObject);
                     // lastZoom is updated after the offset is applied, because GetTargetPosition
@@ -113,7 +113,7 @@ public class TrackpadWindowRules : MonoBehaviour
 
                 if ((Mathf.Abs(gameManager.trackpadUtilities.panDeltaX) < 1) && (Mathf.Abs(gameManager.trackpadUtilities.panDeltaY) < 1))
                 {
-                    if ((escPressed == true || Keyboard.current.escapeKey.wasPressedThisFrame))
+                    if (escPressed == true || Keyboard.current.escapeKey.wasPressedThisFrame)
                     {
 
                         if (activeWindow != null)
@@ -299,7 +299,7 @@ public class TrackpadWindowRules : MonoBehaviour
         {
             if (activeWindow.transform.parent.CompareTag("Player"))
             {
-                Vector3 position = new Vector3(activeWindow.transform.position.x, activeWindow.transform.position.y, activeWindow.transform.position.z);
+                Vector3 position = activeWindow.transform.position;
                 Debug.DrawRay(position, -activeWindow.transform.forward * 100, Color.red);
 
                 if (Physics.Raycast(position, -activeWindow.transform.forward, out RaycastHit hit, 100) && hit.collider.CompareTag("Window") && hit.collider.gameObject != activeWindow.gameObject)
